@@ -587,7 +587,7 @@ namespace DiamondBeer {
 		}
 
 		private void BeerForm_Click(object sender, System.EventArgs e) {
-			Point p = System.Windows.Forms.Control.MousePosition;
+			Point p = this.PointToClient(System.Windows.Forms.Control.MousePosition);
 			// Bottom-right 48 pixels closes the app, bottom-left opens settings, and a tap
 			// anywhere else refills the glass only once its level is under 100.
 			if (p.X > this.ClientRectangle.Width - 48 && p.Y > this.ClientRectangle.Height - 48) {
