@@ -805,11 +805,11 @@ namespace DiamondBeer {
 		private void LoadSettings() {
 			TextReader reader = null;
 			try {
-				string myAssemblyPath = Assembly.GetExecutingAssembly().GetName().CodeBase;
+				string myAssemblyPath = Assembly.GetExecutingAssembly().Location;
 				string myAssemblyParentPath = Path.GetDirectoryName(myAssemblyPath);
 				// Settings.xml sits next to the executable. A missing file or bad XML falls
 				// through to the defaults below.
-				reader = new StreamReader(myAssemblyParentPath + "\\Settings.xml");
+				reader = new StreamReader(Path.Combine(myAssemblyParentPath, "Settings.xml"));
 				XmlSerializer c = new XmlSerializer(typeof(DrinkType));
 				drink = (DrinkType)c.Deserialize(reader);
 			} catch {
@@ -834,11 +834,11 @@ namespace DiamondBeer {
 		protected void SaveConfigSettings() {
 			TextWriter writer = null;
 			try {
-				string myAssemblyPath = Assembly.GetExecutingAssembly().GetName().CodeBase;
+				string myAssemblyPath = Assembly.GetExecutingAssembly().Location;
 				string myAssemblyParentPath = Path.GetDirectoryName(myAssemblyPath);
 
 				// false overwrites any previous file instead of appending.
-				writer = new StreamWriter(myAssemblyParentPath + "\\Settings.xml", false);
+				writer = new StreamWriter(Path.Combine(myAssemblyParentPath, "Settings.xml"), false);
 				XmlSerializer c = new XmlSerializer(typeof(DrinkType));
 				c.Serialize(writer, drink);
 			} catch (Exception ex) {
