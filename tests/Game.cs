@@ -2,8 +2,10 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
+using OpenGLES;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -72,6 +74,17 @@ namespace DiamondBeer.Tests
       return target.GetType().GetField(field, Private).GetValue(target);
     }
 
+    /// <summary>Where an ice cube or a bubble stands, in GL units.</summary>
+    public static Vector3f Location(object sprite)
+    {
+      return (Vector3f)Read(sprite, "location");
+    }
+
+    public static AirBubble[] Bubbles(BubbleEngine engine)
+    {
+      return Array.FindAll((AirBubble[])Read(engine, "bubbles"), bubble => bubble != null);
+    }
+
     /// <summary>Reads a field of the form on its own thread.</summary>
     public T Field<T>(string field)
     {
@@ -84,16 +97,19 @@ namespace DiamondBeer.Tests
     }
 
     /// <summary>
-    /// One timer tick that finds at least the given seconds gone since the last one: a few
-    /// milliseconds more pass before it reads the clock.
+    /// One timer tick that finds at least the given seconds gone since the last one. It gives the
+    /// seconds back that the tick counted, which may be a few milliseconds more.
     /// </summary>
-    public void Tick(float seconds)
+    public float Tick(float seconds)
     {
+      int last = 0;
       Do(() =>
       {
-        Form.GetType().GetField("lastRender", Private).SetValue(Form, Environment.TickCount - (int)(seconds * 1000));
+        last = Environment.TickCount - (int)(seconds * 1000);
+        Form.GetType().GetField("lastRender", Private).SetValue(Form, last);
         Form.GetType().GetMethod("updateTimer_Tick", Private).Invoke(Form, new object[] { null, EventArgs.Empty });
       });
+      return (Field<int>("lastRender") - last) / 1000f;
     }
 
     /// <summary>Puts the pointer on a client point and clicks the form there.</summary>
@@ -106,21 +122,33 @@ namespace DiamondBeer.Tests
       });
     }
 
+    [DllImport("libGLESv1_CM.so.1")]
+    private static extern void glReadPixels(int x, int y, int width, int height, int format, int type, byte[] pixels);
+
     /// <summary>
-    /// Draws a frame and reads the client area back from the screen. Under Mono the X window that
-    /// EGL draws into has the size of the form's Bounds, with GL's viewport at its bottom.
+    /// Draws a frame with the form's own DrawGLScene and reads back what GL drew, before the swap
+    /// and whatever the X server makes of it.
     /// </summary>
     public Frame Draw()
     {
-      Do(() => Form.Refresh());
-      Thread.Sleep(200);
       return Get(() =>
       {
-        Bitmap picture = new Bitmap(Form.ClientSize.Width, Form.ClientSize.Height);
-        using (Graphics graphics = Graphics.FromImage(picture))
-          graphics.CopyFromScreen(Form.PointToScreen(Point.Empty), Point.Empty, picture.Size);
-        return new Frame(picture, Field<Point>("screen").X, Form.Height - Form.ClientSize.Height);
+        Form.GetType().GetMethod("DrawGLScene", Private).Invoke(Form, null);
+        Size size = Form.ClientSize;
+        byte[] pixels = new byte[size.Width * size.Height * 4];
+        glReadPixels(0, 0, size.Width, size.Height, 0x1908, 0x1401, pixels); // RGBA, UNSIGNED_BYTE
+        return new Frame(pixels, size, Field<Point>("screen").X);
       });
+    }
+
+    /// <summary>An X between the two that no bubble's sprite covers, to read what lies under them.</summary>
+    public float ClearOfBubbles(float from, float to)
+    {
+      AirBubble[] bubbles = Bubbles(Field<BubbleEngine>("bubbles"));
+      for (float x = from; x < to; x++)
+        if (Array.TrueForAll(bubbles, bubble => Math.Abs(bubble.XLoc - x) > 6))
+          return x;
+      throw new InvalidOperationException("bubbles cover " + from + " to " + to);
     }
 
     /// <summary>Waits for Program.Main to return, and fails with what it threw.</summary>
@@ -143,22 +171,24 @@ namespace DiamondBeer.Tests
     }
   }
 
-  /// <summary>A picture of the client area, read at points given in GL units.</summary>
+  /// <summary>What GL drew, bottom row first, read at points given in GL units.</summary>
   sealed class Frame
   {
-    private readonly Bitmap picture;
-    private readonly int unitsWide, top;
+    private readonly byte[] pixels;
+    private readonly Size size;
+    private readonly int unitsWide;
 
-    public Frame(Bitmap picture, int unitsWide, int top)
+    public Frame(byte[] pixels, Size size, int unitsWide)
     {
-      this.picture = picture;
+      this.pixels = pixels;
+      this.size = size;
       this.unitsWide = unitsWide;
-      this.top = top;
     }
 
     public Color At(float x, float y)
     {
-      return picture.GetPixel((int)(x * picture.Width / unitsWide), (int)(top + (512 - y) * picture.Height / 512));
+      int i = ((int)(y * size.Height / 512) * size.Width + (int)(x * size.Width / unitsWide)) * 4;
+      return Color.FromArgb(pixels[i], pixels[i + 1], pixels[i + 2]);
     }
 
     /// <summary>The flat colour of a placeholder texture.</summary>

@@ -12,20 +12,18 @@ namespace DiamondBeer.Tests
       using (Game game = new Game())
       {
         Game.Tilt("0.98,9.8,0");
-        game.Tick(1);
-        Assert.InRange(Location(game).X, 192 + 15.1f, 192 + 15.1f * 1.02f);
-        AssertUnderTheSurface(game);
+        float x = Game.Location(game.Field<IceCube>("iceCube")).X, elapsed = game.Tick(1);
+        Assert.Equal(x + 15.1f * elapsed, UnderTheSurface(game).X, 0.01f);
 
         game.Tick(30);
-        Assert.Equal(384 - 64f, Location(game).X);
-        AssertUnderTheSurface(game);
-        Color cube = game.Draw().At(320, Location(game).Y);
+        Vector3f slid = UnderTheSurface(game);
+        Assert.Equal(384 - 64f, slid.X);
+        Color cube = game.Draw().At(game.ClearOfBubbles(300, 340), slid.Y);
         Assert.True(cube.B > cube.R, "the ice cube is drawn where it slid: " + cube);
 
         Game.Tilt("-0.98,9.8,0");
         game.Tick(30);
-        Assert.Equal(64f, Location(game).X);
-        AssertUnderTheSurface(game);
+        Assert.Equal(64f, UnderTheSurface(game).X);
       }
     }
 
@@ -36,29 +34,21 @@ namespace DiamondBeer.Tests
       // a step of 20.
       IceCube cube = new IceCube(192, 400, null, 384, 512);
       cube.update(1, 0, 0.5f, 0);
-      Assert.Equal(65f, Location(cube).Y);
-      Assert.Equal(65 / 0.5f + 48, Location(cube).X, 0.01f);
+      Assert.Equal(65f, Game.Location(cube).Y);
+      Assert.Equal(65 / 0.5f + 48, Game.Location(cube).X, 0.01f);
 
       cube = new IceCube(192, 400, null, 384, 512);
       cube.update(1, 0, 0.25f, 0);
-      Assert.Equal(65f, Location(cube).Y);
-      Assert.Equal(192 + 15.1f + 20, Location(cube).X, 0.01f);
+      Assert.Equal(65f, Game.Location(cube).Y);
+      Assert.Equal(192 + 15.1f + 20, Game.Location(cube).X, 0.01f);
     }
 
-    private static void AssertUnderTheSurface(Game game)
+    /// <summary>The cube's location, once it is seen to sit 48 under the surface line.</summary>
+    private static Vector3f UnderTheSurface(Game game)
     {
-      Vector3f location = Location(game);
+      Vector3f location = Game.Location(game.Field<IceCube>("iceCube"));
       Assert.Equal(game.Field<float>("slope") * location.X + game.Field<float>("offset") - 48, location.Y, 0.01f);
-    }
-
-    private static Vector3f Location(Game game)
-    {
-      return Location(game.Field<IceCube>("iceCube"));
-    }
-
-    private static Vector3f Location(IceCube cube)
-    {
-      return (Vector3f)Game.Read(cube, "location");
+      return location;
     }
   }
 }

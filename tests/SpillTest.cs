@@ -11,17 +11,17 @@ namespace DiamondBeer.Tests
       using (Game game = new Game())
       {
         // Upright nothing spills, and the foam thins by half a unit a second down to 2.
-        game.Tick(10);
+        float foam = game.Field<float>("foamDepth"), elapsed = game.Tick(10);
         Assert.Equal(472f, game.Field<float>("level"));
-        Assert.InRange(game.Field<float>("foamDepth"), 58.9f, 59);
+        Assert.Equal(foam - elapsed / 2, game.Field<float>("foamDepth"), 0.01f);
         game.Tick(130);
         Assert.Equal(2f, game.Field<float>("foamDepth"));
 
         // Tilted 30 degrees the right edge of the surface passes the top: volume/7.5 a second.
         Game.Tilt("4.9,8.48705,0");
         float volume = game.Field<float>("volume");
-        game.Tick(1);
-        Assert.InRange(game.Field<float>("volume"), volume - volume / 7.5f * 1.02f, volume - volume / 7.5f);
+        elapsed = game.Tick(1);
+        Assert.Equal(volume - volume / 7.5f * elapsed, game.Field<float>("volume"), 1f);
         for (int i = 0; i < 100; i++)
           game.Tick(0.1f);
         float level = game.Field<float>("level"), delta = 0.57735f * 384 / 2;
@@ -46,8 +46,8 @@ namespace DiamondBeer.Tests
         game.Tick(6);
         float volume = game.Field<float>("volume");
         Assert.InRange(volume, 20000, 37500);
-        game.Tick(2);
-        Assert.InRange(game.Field<float>("volume"), volume - 5000 * 2.02f, volume - 5000 * 2);
+        float elapsed = game.Tick(1);
+        Assert.Equal(volume - 5000 * elapsed, game.Field<float>("volume"), 1f);
       }
     }
   }

@@ -20,24 +20,19 @@ namespace DiamondBeer.Tests
         Assert.Equal(16, textures);
 
         Frame frame = game.Draw();
-        Color beside = frame.At(20, 256), under = frame.At(192, 256);
+        Color beside = frame.At(game.ClearOfBubbles(0, 64), 256), under = frame.At(game.ClearOfBubbles(64, 320), 256);
         Assert.True(Frame.Near(Frame.Art("beercolor2.png"), beside), "white beer beside the glass: " + beside);
         Assert.True(under.B > beside.B + 5, "the glass tints the beer under it: " + under);
         Assert.True(Frame.Near(Frame.Art("foam01.png"), frame.At(20, 495)), "foam on top");
 
-        Vector3f ice = (Vector3f)Game.Read(game.Field<IceCube>("iceCube"), "location");
-        Color cube = frame.At(ice.X, ice.Y);
+        Vector3f ice = Game.Location(game.Field<IceCube>("iceCube"));
+        Color cube = frame.At(game.ClearOfBubbles(ice.X - 20, ice.X + 20), ice.Y);
         Assert.True(cube.B > cube.R, "ice cube under the surface: " + cube);
 
-        AirBubble highest = ((AirBubble[])Game.Read(game.Field<BubbleEngine>("bubbles"), "bubbles"))
-          .Where(bubble => bubble != null && Y(bubble) < 460).OrderBy(Y).Last();
-        Assert.True(Frame.Near(Frame.Art("bubble.png"), frame.At(highest.XLoc, Y(highest))), "a bubble in the beer");
+        Vector3f highest = Game.Bubbles(game.Field<BubbleEngine>("bubbles")).Select(Game.Location)
+          .Where(bubble => bubble.Y < 460).OrderBy(bubble => bubble.Y).Last();
+        Assert.True(Frame.Near(Frame.Art("bubble.png"), frame.At(highest.X, highest.Y)), "a bubble in the beer");
       }
-    }
-
-    private static float Y(AirBubble bubble)
-    {
-      return ((Vector3f)Game.Read(bubble, "location")).Y;
     }
   }
 }
