@@ -1,5 +1,4 @@
 using System.IO;
-using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using Xunit;
