@@ -822,7 +822,6 @@ namespace DiamondBeer {
 				drink.Foam = true;
 				drink.Logo = HOEGAARDEN;
 				drink.ShowLogo = false;
-				drink.ShowIce = true;
 				drink.ShowBubbles = true;
 			} finally {
 				if (reader != null) {

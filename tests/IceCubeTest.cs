@@ -11,6 +11,13 @@ namespace DiamondBeer.Tests
     {
       using (Game game = new Game())
       {
+        // Of the drinks, only a Gin Tonic shows the ice cube.
+        game.Tap(10, game.Form.ClientSize.Height - 10);
+        game.Do(() =>
+        {
+          game.Control<System.Windows.Forms.ComboBox>("drinksComboBox").SelectedIndex = 3;
+          game.Control<System.Windows.Forms.Button>("okButton").PerformClick();
+        });
         Game.Tilt("0.98,9.8,0");
         float x = Game.Location(game.Field<IceCube>("iceCube")).X, elapsed = game.Tick(1);
         Assert.Equal(x + 15.1f * elapsed, UnderTheSurface(game).X, 0.01f);
@@ -18,8 +25,9 @@ namespace DiamondBeer.Tests
         game.Tick(30);
         Vector3f slid = UnderTheSurface(game);
         Assert.Equal(384 - 64f, slid.X);
-        Color cube = game.Draw().At(game.ClearOfBubbles(300, 340), slid.Y);
-        Assert.True(cube.B > cube.R, "the ice cube is drawn where it slid: " + cube);
+        Frame frame = game.Draw();
+        Color cube = frame.At(game.ClearOfBubbles(300, 318), slid.Y), gin = frame.At(game.ClearOfBubbles(100, 200), slid.Y);
+        Assert.True(cube.R > gin.R + 20, "the ice cube is drawn where it slid: " + cube + " beside " + gin);
 
         Game.Tilt("-0.98,9.8,0");
         game.Tick(30);

@@ -28,7 +28,7 @@ namespace DiamondBeer.Tests
           game.Control<Button>("cancelButton").PerformClick();
         });
         Assert.False(game.Get(() => panel.Visible));
-        AssertDrink(game, 1, 1, 1, true, true, 1, false, true);
+        AssertDrink(game, 1, 1, 1, false, true, 1, false, true);
 
         game.Tap(10, game.Form.ClientSize.Height - 10);
         Assert.Equal(1, game.Get(() => drinks.SelectedIndex));
@@ -59,7 +59,7 @@ namespace DiamondBeer.Tests
         Assert.Equal("1", saved.Element("DrinkValue").Value);
         Assert.Equal("1", saved.Element("Glass").Value);
         Assert.Equal("true", saved.Element("NeedsFoam").Value);
-        Assert.Equal("true", saved.Element("IceCubes").Value);
+        Assert.Equal("false", saved.Element("IceCubes").Value);
       }
     }
 
@@ -83,7 +83,7 @@ namespace DiamondBeer.Tests
 
       File.WriteAllText(Game.SettingsPath, "<BeerSettings><DrinkValue>");
       using (Game game = new Game(keepSettings: true))
-        AssertDrink(game, 1, 1, 1, true, true, 1, false, true);
+        AssertDrink(game, 1, 1, 1, false, true, 1, false, true);
     }
 
     private static void AssertDrink(Game game, int value, int color, int glass, bool ice, bool foam, int logo, bool showLogo, bool bubbles)

@@ -27,7 +27,7 @@ namespace DiamondBeer.Tests
 
         Vector3f ice = Game.Location(game.Field<IceCube>("iceCube"));
         Color cube = frame.At(game.ClearOfBubbles(ice.X - 20, ice.X + 20), ice.Y);
-        Assert.True(cube.B > cube.R, "ice cube under the surface: " + cube);
+        Assert.True(cube.R > cube.B, "no ice cube in a Hoegaarden: " + cube);
 
         Vector3f highest = Game.Bubbles(game.Field<BubbleEngine>("bubbles")).Select(Game.Location)
           .Where(bubble => bubble.Y < 460).OrderBy(bubble => bubble.Y).Last();
