@@ -49,7 +49,7 @@ namespace DiamondBeer
       if (location.Y < 65)
       {
         location.Y = 65;
-        location.X = (location.Y / slope) - yint + 48;
+        location.X = (location.Y - yint + 48) / slope;
         if (Math.Abs(location.X - oldX) > 32)
           location.X = oldX + 20*direction;//20 pixels from center
       }

@@ -38,12 +38,12 @@ namespace DiamondBeer.Tests
     [Fact]
     public void NeverSinksUnder65()
     {
-      // Pinned at 65, X is worked out again from the surface line; a jump of more than 32 becomes
-      // a step of 20.
+      // Pinned at 65, X moves to where the cube sits 48 under the surface line again; a jump of
+      // more than 32 becomes a step of 20.
       IceCube cube = new IceCube(192, 400, null, 384, 512);
-      cube.update(1, 0, 0.5f, 0);
+      cube.update(1, 0, 0.5f, -5);
       Assert.Equal(65f, Game.Location(cube).Y);
-      Assert.Equal(65 / 0.5f + 48, Game.Location(cube).X, 0.01f);
+      Assert.Equal(65f, 0.5f * Game.Location(cube).X - 5 - 48, 0.01f);
 
       cube = new IceCube(192, 400, null, 384, 512);
       cube.update(1, 0, 0.25f, 0);
