@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Windows.Forms;
 using OpenGLES;
 using Xunit;
 
@@ -15,8 +16,8 @@ namespace DiamondBeer.Tests
         game.Tap(10, game.Form.ClientSize.Height - 10);
         game.Do(() =>
         {
-          game.Control<System.Windows.Forms.ComboBox>("drinksComboBox").SelectedIndex = 3;
-          game.Control<System.Windows.Forms.Button>("okButton").PerformClick();
+          game.Control<ComboBox>("drinksComboBox").SelectedIndex = 3;
+          game.Control<Button>("okButton").PerformClick();
         });
         Game.Tilt("0.98,9.8,0");
         float x = Game.Location(game.Field<IceCube>("iceCube")).X, elapsed = game.Tick(1);
