@@ -5,12 +5,12 @@ namespace DiamondBeer
 {
   /// <summary>
   /// Stored as BeerSettings. Renaming any element breaks reading settings already saved. Elements
-  /// missing from the XML leave 0 or false. Glass is kept in the field named background.
+  /// missing from the XML leave 0 or false.
   /// </summary>
   [XmlRootAttribute("BeerSettings")]
   public class DrinkType
   {
-    private int drink, color, background, logo;
+    private int drink, color, glass, logo;
     private bool foam, ice, showLogo, showBubbles;
 
     [XmlElementAttribute("DrinkValue")]
@@ -29,8 +29,8 @@ namespace DiamondBeer
     [XmlElementAttribute("Glass")]
     public int Glass
     {
-      get { return background; }
-      set { background = value; }
+      get { return glass; }
+      set { glass = value; }
     }
 
     [XmlElementAttribute("Logo")]
