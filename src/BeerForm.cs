@@ -280,16 +280,16 @@ namespace DiamondBeer {
 				starTexture = Texture.LoadStream(myAssembly.GetManifestResourceStream("DiamondBeer.star-32x32.png"), true);
 				kegTexture = Texture.LoadStream(myAssembly.GetManifestResourceStream("DiamondBeer.vat.png"), true);
 				bubbleTexture = Texture.LoadStream(myAssembly.GetManifestResourceStream("DiamondBeer.bubble.png"), true);
-				beerglassTexture[0] = Texture.LoadStream(myAssembly.GetManifestResourceStream("DiamondBeer.beerglass.png"), true);
-				beerglassTexture[1] = Texture.LoadStream(myAssembly.GetManifestResourceStream("DiamondBeer.beerglass2.png"), true);
-				beerTexture[0] = Texture.LoadStream(myAssembly.GetManifestResourceStream("DiamondBeer.beercolor.png"), true);
-				beerTexture[1] = Texture.LoadStream(myAssembly.GetManifestResourceStream("DiamondBeer.beercolor2.png"), true);
-				beerTexture[2] = Texture.LoadStream(myAssembly.GetManifestResourceStream("DiamondBeer.beercolor3.png"), false);
-				beerTexture[3] = Texture.LoadStream(myAssembly.GetManifestResourceStream("DiamondBeer.gincolor.png"), true);
+				beerglassTexture[SIMPLE_GLASS] = Texture.LoadStream(myAssembly.GetManifestResourceStream("DiamondBeer.beerglass.png"), true);
+				beerglassTexture[HOEGAARDEN_GLASS] = Texture.LoadStream(myAssembly.GetManifestResourceStream("DiamondBeer.beerglass2.png"), true);
+				beerTexture[PILS_BEER_COLOR] = Texture.LoadStream(myAssembly.GetManifestResourceStream("DiamondBeer.beercolor.png"), true);
+				beerTexture[WHITE_BEER_COLOR] = Texture.LoadStream(myAssembly.GetManifestResourceStream("DiamondBeer.beercolor2.png"), true);
+				beerTexture[DARK_BEER_COLOR] = Texture.LoadStream(myAssembly.GetManifestResourceStream("DiamondBeer.beercolor3.png"), false);
+				beerTexture[GIN_TONIC_COLOR] = Texture.LoadStream(myAssembly.GetManifestResourceStream("DiamondBeer.gincolor.png"), true);
 				foamTexture[0] = Texture.LoadStream(myAssembly.GetManifestResourceStream("DiamondBeer.foam01.png"), true);
-				logoTexture[0] = Texture.LoadStream(myAssembly.GetManifestResourceStream("DiamondBeer.Duvel.png"), true);
-				logoTexture[1] = Texture.LoadStream(myAssembly.GetManifestResourceStream("DiamondBeer.Hoegaarden.png"), true);
-				logoTexture[2] = Texture.LoadStream(myAssembly.GetManifestResourceStream("DiamondBeer.RootBeer.png"), true);
+				logoTexture[DUVEL] = Texture.LoadStream(myAssembly.GetManifestResourceStream("DiamondBeer.Duvel.png"), true);
+				logoTexture[HOEGAARDEN] = Texture.LoadStream(myAssembly.GetManifestResourceStream("DiamondBeer.Hoegaarden.png"), true);
+				logoTexture[ROOTBEER] = Texture.LoadStream(myAssembly.GetManifestResourceStream("DiamondBeer.RootBeer.png"), true);
 				iceCubeTexture[0] = Texture.LoadStream(myAssembly.GetManifestResourceStream("DiamondBeer.icecube1.png"), true);
 				iceCubeTexture[1] = Texture.LoadStream(myAssembly.GetManifestResourceStream("DiamondBeer.icecube2.png"), true);
 				iceCubeTexture[2] = Texture.LoadStream(myAssembly.GetManifestResourceStream("DiamondBeer.icecube3.png"), true);
@@ -773,7 +773,7 @@ namespace DiamondBeer {
 				case ROOTBEER:
 					drink.DrinkValue = ROOTBEER;
 					drink.Color = DARK_BEER_COLOR;
-					drink.Glass = 0;
+					drink.Glass = SIMPLE_GLASS;
 					drink.ShowIce = false;
 					drink.Foam = true;
 					drink.Logo = ROOTBEER;
@@ -781,7 +781,7 @@ namespace DiamondBeer {
 				case GIN_TONIC:
 					drink.DrinkValue = GIN_TONIC;
 					drink.Color = GIN_TONIC_COLOR;
-					drink.Glass = 0;
+					drink.Glass = SIMPLE_GLASS;
 					drink.ShowIce = true;
 					drink.Foam = false;
 					drink.Logo = -1;
