@@ -30,10 +30,10 @@ namespace DiamondBeer
 			location += speed*speedFactor;
 			if (location.X < 1)
         location.X = 1;
-			float temp = slope * location.X + yint;
+			float surface = slope * location.X + yint;
 			// Past the surface line the bubble restarts at y -15 and its first X, so each emitter
 			// loops.
-			if (location.Y > temp)
+			if (location.Y > surface)
       {
         location.Y = -15;
         location.X = originalX;

@@ -233,8 +233,7 @@ namespace DiamondBeer {
 		/// Resizes OpenGL ES display.
 		/// </summary>
 		private void ResizeGLScene() {
-			Rectangle rec = this.ClientRectangle;
-			gl.Viewport(rec.Left, this.ClientRectangle.Top, this.ClientRectangle.Width, this.ClientRectangle.Height);	// Reset The Current Viewport
+			gl.Viewport(this.ClientRectangle.Left, this.ClientRectangle.Top, this.ClientRectangle.Width, this.ClientRectangle.Height);	// Reset The Current Viewport
 			gl.MatrixMode(gl.PROJECTION);	// Select The Projection Matrix
 			gl.LoadIdentity();				// Reset The Projection Matrix
 			// Keeps the visible height fixed at 512 units and scales the width by the aspect
@@ -260,12 +259,10 @@ namespace DiamondBeer {
 
 			// fovy is in degrees, and dividing by 360 takes half the angle. For example, fovy 90
 			// with zNear 1 gives top 1 and bottom -1.
-			float v2 = zNear * (float)Math.Tan(fovy * Math.PI / 360.0f);
-
-			top = v2;
-			bottom = -v2;
+			top = zNear * (float)Math.Tan(fovy * Math.PI / 360.0f);
+			bottom = -top;
 			left = bottom * aspect;
-			right = v2 * aspect;
+			right = top * aspect;
 
 			gl.Frustumf(left, right, bottom, top, zNear, zFar);
 		}
@@ -553,11 +550,9 @@ namespace DiamondBeer {
 		/// <returns></returns>
 		private Vector3f getNormal(Vector3f v3, Vector3f v2, Vector3f v1) {
 			// Reversing the argument order flips the direction the normal points.
-			Vector3f vector3f1 = v1 - v2;
-			Vector3f vector3f2 = v3 - v2;
-			Vector3f vector3f = vector3f1.CrossProduct(vector3f2);
-			vector3f = vector3f.Normalize();
-			return vector3f;
+			Vector3f edge1 = v1 - v2;
+			Vector3f edge2 = v3 - v2;
+			return edge1.CrossProduct(edge2).Normalize();
 		}
 
 		/// <summary>
@@ -810,8 +805,8 @@ namespace DiamondBeer {
 				// Settings.xml sits next to the executable. A missing file or bad XML falls
 				// through to the defaults below.
 				reader = new StreamReader(Path.Combine(myAssemblyParentPath, "Settings.xml"));
-				XmlSerializer c = new XmlSerializer(typeof(DrinkType));
-				drink = (DrinkType)c.Deserialize(reader);
+				XmlSerializer serializer = new XmlSerializer(typeof(DrinkType));
+				drink = (DrinkType)serializer.Deserialize(reader);
 			} catch {
 				// If we have no settings, create them now.
 				drink = new DrinkType();
@@ -838,8 +833,8 @@ namespace DiamondBeer {
 
 				// false overwrites any previous file instead of appending.
 				writer = new StreamWriter(Path.Combine(myAssemblyParentPath, "Settings.xml"), false);
-				XmlSerializer c = new XmlSerializer(typeof(DrinkType));
-				c.Serialize(writer, drink);
+				XmlSerializer serializer = new XmlSerializer(typeof(DrinkType));
+				serializer.Serialize(writer, drink);
 			} catch (Exception ex) {
 				ShowErrorMessage("Configuration settings could not be saved", ex);
 			} finally {
