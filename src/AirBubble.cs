@@ -80,10 +80,10 @@ namespace DiamondBeer
       {
         // The arrays are pinned only inside this block, so DrawArrays must run here while GL reads
         // the pointers.
-        fixed (float* image = textureCoords, imagevertices = vertices)
+        fixed (float* texLocation = textureCoords, posLocation = vertices)
         {
-          gl.VertexPointer(3, gl.GL_FLOAT, 0, (IntPtr)(imagevertices));
-          gl.TexCoordPointer(2, gl.GL_FLOAT, 0, (IntPtr)image);
+          gl.VertexPointer(3, gl.GL_FLOAT, 0, (IntPtr)posLocation);
+          gl.TexCoordPointer(2, gl.GL_FLOAT, 0, (IntPtr)texLocation);
           gl.DrawArrays(gl.GL_TRIANGLE_FAN, 0, 4);
         }
       }

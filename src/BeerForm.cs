@@ -419,8 +419,8 @@ namespace DiamondBeer {
 			gl.EnableClientState(gl.TEXTURE_COORD_ARRAY);
 			unsafe {
 				fixed (float* texLocation = textureCoords, posLocation = fCoords) {
-					gl.VertexPointer(3, gl.FLOAT, 0, new IntPtr((void*)posLocation));
-					gl.TexCoordPointer(2, gl.FLOAT, 0, new IntPtr((void*)texLocation));
+					gl.VertexPointer(3, gl.FLOAT, 0, new IntPtr(posLocation));
+					gl.TexCoordPointer(2, gl.FLOAT, 0, new IntPtr(texLocation));
 					gl.DrawArrays(gl.TRIANGLE_FAN, 0, 4);
 				}
 			}
@@ -459,8 +459,8 @@ namespace DiamondBeer {
 			gl.EnableClientState(gl.TEXTURE_COORD_ARRAY);
 			unsafe {
 				fixed (float* texLocation = beerTextureCoords, posLocation = fCoords) {
-					gl.VertexPointer(3, gl.FLOAT, 0, new IntPtr((void*)posLocation));
-					gl.TexCoordPointer(2, gl.FLOAT, 0, new IntPtr((void*)texLocation));
+					gl.VertexPointer(3, gl.FLOAT, 0, new IntPtr(posLocation));
+					gl.TexCoordPointer(2, gl.FLOAT, 0, new IntPtr(texLocation));
 					gl.DrawArrays(gl.TRIANGLE_FAN, 0, 4);
 				}
 			}
@@ -499,8 +499,8 @@ namespace DiamondBeer {
 			gl.EnableClientState(gl.TEXTURE_COORD_ARRAY);
 			unsafe {
 				fixed (float* texLocation = foamTextureCoords, posLocation = fCoords) {
-					gl.VertexPointer(3, gl.FLOAT, 0, new IntPtr((void*)posLocation));
-					gl.TexCoordPointer(2, gl.FLOAT, 0, new IntPtr((void*)texLocation));
+					gl.VertexPointer(3, gl.FLOAT, 0, new IntPtr(posLocation));
+					gl.TexCoordPointer(2, gl.FLOAT, 0, new IntPtr(texLocation));
 					gl.DrawArrays(gl.TRIANGLE_FAN, 0, 4);
 				}
 			}

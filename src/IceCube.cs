@@ -96,10 +96,10 @@ namespace DiamondBeer
       gl.EnableClientState(gl.GL_TEXTURE_COORD_ARRAY);
       unsafe
       {
-        fixed (float* image = textureCoords, imagevertices = vertices)
+        fixed (float* texLocation = textureCoords, posLocation = vertices)
         {
-          gl.VertexPointer(3, gl.GL_FLOAT, 0, (IntPtr)(imagevertices));
-          gl.TexCoordPointer(2, gl.GL_FLOAT, 0, (IntPtr)image);
+          gl.VertexPointer(3, gl.GL_FLOAT, 0, (IntPtr)posLocation);
+          gl.TexCoordPointer(2, gl.GL_FLOAT, 0, (IntPtr)texLocation);
           gl.DrawArrays(gl.GL_TRIANGLE_FAN, 0, 4);
         }
       }
