@@ -68,28 +68,28 @@ namespace DiamondBeer
         vertices[i++] = texture.Width; vertices[i++] = texture.Height; vertices[i++] = 0;
       }
 
-      gl.BindTexture(gl.GL_TEXTURE_2D, texture.Name);
+      gl.BindTexture(gl.TEXTURE_2D, texture.Name);
       gl.Translatef(-texture.Width / 2, -texture.Height / 2, 0);
 
-      gl.TexParameteri(gl.GL_TEXTURE_2D, gl.GL_TEXTURE_WRAP_S, gl.GL_REPEAT);
-      gl.TexParameteri(gl.GL_TEXTURE_2D, gl.GL_TEXTURE_WRAP_T, gl.GL_REPEAT);
+      gl.TexParameteri(gl.TEXTURE_2D, gl.TEXTURE_WRAP_S, gl.REPEAT);
+      gl.TexParameteri(gl.TEXTURE_2D, gl.TEXTURE_WRAP_T, gl.REPEAT);
 
-      gl.EnableClientState(gl.GL_VERTEX_ARRAY);
-      gl.EnableClientState(gl.GL_TEXTURE_COORD_ARRAY);
+      gl.EnableClientState(gl.VERTEX_ARRAY);
+      gl.EnableClientState(gl.TEXTURE_COORD_ARRAY);
       unsafe
       {
         // The arrays are pinned only inside this block, so DrawArrays must run here while GL reads
         // the pointers.
         fixed (float* texLocation = textureCoords, posLocation = vertices)
         {
-          gl.VertexPointer(3, gl.GL_FLOAT, 0, (IntPtr)posLocation);
-          gl.TexCoordPointer(2, gl.GL_FLOAT, 0, (IntPtr)texLocation);
-          gl.DrawArrays(gl.GL_TRIANGLE_FAN, 0, 4);
+          gl.VertexPointer(3, gl.FLOAT, 0, (IntPtr)posLocation);
+          gl.TexCoordPointer(2, gl.FLOAT, 0, (IntPtr)texLocation);
+          gl.DrawArrays(gl.TRIANGLE_FAN, 0, 4);
         }
       }
       // Disabled so later draws do not inherit these arrays.
-      gl.DisableClientState(gl.GL_VERTEX_ARRAY);
-      gl.DisableClientState(gl.GL_TEXTURE_COORD_ARRAY);
+      gl.DisableClientState(gl.VERTEX_ARRAY);
+      gl.DisableClientState(gl.TEXTURE_COORD_ARRAY);
       gl.Flush();
     }	
 		

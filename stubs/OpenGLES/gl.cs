@@ -1,6 +1,5 @@
 // Stand-in for the phone's OpenGL ES binding (namespace OpenGLES), GL part: the gl calls and
-// constants that the game uses, handed on to the system's OpenGL ES 1 library. The game spells
-// some constants both with and without the GL_ prefix, so both names are here.
+// constants that the game uses, handed on to the system's OpenGL ES 1 library.
 using System;
 using System.Runtime.InteropServices;
 
@@ -10,33 +9,33 @@ namespace OpenGLES
   {
     private const string Library = "libGLESv1_CM.so.1";
 
-    public const int TRIANGLE_FAN = 0x0006, GL_TRIANGLE_FAN = TRIANGLE_FAN;
+    public const int TRIANGLE_FAN = 0x0006;
     public const int DEPTH_BUFFER_BIT = 0x0100;
     public const int SRC_ALPHA = 0x0302;
     public const int ONE_MINUS_SRC_ALPHA = 0x0303;
     public const int LIGHTING = 0x0B50;
     public const int DEPTH_TEST = 0x0B71;
     public const int BLEND = 0x0BE2;
-    public const int TEXTURE_2D = 0x0DE1, GL_TEXTURE_2D = TEXTURE_2D;
+    public const int TEXTURE_2D = 0x0DE1;
     public const int AMBIENT = 0x1200;
     public const int DIFFUSE = 0x1201;
     public const int POSITION = 0x1203;
     internal const int UNSIGNED_BYTE = 0x1401;
-    public const int FLOAT = 0x1406, GL_FLOAT = FLOAT;
+    public const int FLOAT = 0x1406;
     public const int MODELVIEW = 0x1700;
     public const int PROJECTION = 0x1701;
     internal const int RGBA = 0x1908;
     public const int SMOOTH = 0x1D01;
     internal const int LINEAR = 0x2601;
     internal const int TEXTURE_MIN_FILTER = 0x2801;
-    public const int TEXTURE_WRAP_S = 0x2802, GL_TEXTURE_WRAP_S = TEXTURE_WRAP_S;
-    public const int TEXTURE_WRAP_T = 0x2803, GL_TEXTURE_WRAP_T = TEXTURE_WRAP_T;
-    public const int REPEAT = 0x2901, GL_REPEAT = REPEAT;
+    public const int TEXTURE_WRAP_S = 0x2802;
+    public const int TEXTURE_WRAP_T = 0x2803;
+    public const int REPEAT = 0x2901;
     public const int COLOR_BUFFER_BIT = 0x4000;
     public const int LIGHT0 = 0x4000;
     public const int LIGHT1 = 0x4001;
-    public const int VERTEX_ARRAY = 0x8074, GL_VERTEX_ARRAY = VERTEX_ARRAY;
-    public const int TEXTURE_COORD_ARRAY = 0x8078, GL_TEXTURE_COORD_ARRAY = TEXTURE_COORD_ARRAY;
+    public const int VERTEX_ARRAY = 0x8074;
+    public const int TEXTURE_COORD_ARRAY = 0x8078;
 
     [DllImport(Library, EntryPoint = "glBindTexture")]
     public static extern void BindTexture(int target, uint texture);
